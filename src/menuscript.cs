@@ -1,0 +1,353 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using OnePF;
+
+public class menuscript : MonoBehaviour
+{
+    public GameObject logout;
+    public Image facebookButton;
+    public GameObject confirmation;
+    public string[] checkingEnc = new string[5];
+
+    void Awake()
+    {
+        var music = PlayerPrefs.GetInt("Music", 1);
+        var sound = PlayerPrefs.GetInt("Sound", 1);
+        GameObject.Find("Music").GetComponent<AudioSource>().volume = music;
+        SoundBase.Instance.GetComponent<AudioSource>().volume = sound;
+        checkingEnc[0] = "Lifes";
+        checkingEnc[1] = "Gems";
+        checkingEnc[2] = "Score";
+        checkingEnc[3] = "OpenLevel";
+        checkingEnc[4] = "LastOpenedLevel";
+        StartCoroutine(encrypted());
+    }
+
+    private IEnumerator encrypted()
+    {
+        foreach (var s in checkingEnc)
+        {
+            if (s.Contains("Score")) 
+            {
+                for (var i = 1; i <= 175; i++)
+                {
+                    var key = s + i;
+                    if (PlayerPrefs.GetInt(key, -11) != -11)
+                    {
+                        var scExc = new AssemblingNumber(key);
+                        scExc.Value = PlayerPrefs.GetInt(key, 0);
+                        PlayerPrefs.DeleteKey(key);
+                        PlayerPrefs.SetString(key, scExc.encValue);
+                    }
+                    else
+                    {
+                        var exc = new AssemblingNumber(key);
+                        exc.encValue = PlayerPrefs.GetString(key, string.Empty);
+                        if (exc.Value > 0)
+                        {
+                            if (!exc.hasPrefix())
+                            {
+                                exc.addPrefix();
+                                PlayerPrefs.SetString(key, exc.encValue);
+                            }
+                            else if (!exc.checkPrefix())
+                            {
+                                PlayerPrefs.SetString(key, exc.encValue);
+                            }
+                        }
+
+                        if (exc.reSave)
+                        {
+                            PlayerPrefs.SetString(key, exc.encValue);
+                        }
+
+                        if (exc.Value > 0 && i > StaticVar.lastOpenedLevel.Value)
+                        {
+                            StaticVar.lastOpenedLevel.Value = i;
+                        }
+                    }
+                }
+            }
+            else if (s == "LastOpenedLevel")
+            {
+                if (PlayerPrefs.GetInt(s, -11) != -11)
+                {
+                    var scExc = new AssemblingNumber(s);
+                    scExc.Value = (PlayerPrefs.GetInt(s, 1));
+                    PlayerPrefs.DeleteKey(s);
+                    PlayerPrefs.SetString(s, scExc.encValue);
+                }
+                else
+                {
+                    var exc = new AssemblingNumber(s);
+                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!exc.hasPrefix())
+                    {
+                        exc.addPrefix();
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                    else if (!exc.checkPrefix())
+                    {
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+
+                    if (exc.reSave)
+                    {
+                        exc.Value = 1;
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                }
+            }
+            else if (s == "OpenLevel")
+            {
+                if (PlayerPrefs.GetInt(s, -11) != -11)
+                {
+                    var scExc = new AssemblingNumber(s);
+                    scExc.Value = (PlayerPrefs.GetInt(s, 1));
+                    PlayerPrefs.DeleteKey(s);
+                    PlayerPrefs.SetString(s, scExc.encValue);
+                }
+                else
+                {
+                    var exc = new AssemblingNumber(s);
+                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!exc.hasPrefix())
+                    {
+                        exc.addPrefix();
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                    else if (!exc.checkPrefix())
+                    {
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+
+                    if (exc.reSave)
+                    {
+                        exc.Value = 1;
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                }
+            }
+            else if (s != string.Empty)
+            {
+                if (PlayerPrefs.GetInt(s, -11) != -11)
+                {
+                    var scExc = new AssemblingNumber(s);
+                    scExc.Value = PlayerPrefs.GetInt(s, 0);
+                    PlayerPrefs.DeleteKey(s);
+                    PlayerPrefs.SetString(s, scExc.encValue);
+                }
+                else
+                {
+                    var exc = new AssemblingNumber(s);
+                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!exc.hasPrefix())
+                    {
+                        exc.addPrefix();
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                    else if (!exc.checkPrefix())
+                    {
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+
+                    if (exc.reSave)
+                    {
+                        PlayerPrefs.SetString(s, exc.encValue);
+                    }
+                }
+            }
+        }
+        PlayerPrefs.Save();
+        yield return new WaitForFixedUpdate();
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        FacebookSNSAgent.OnSSOLoginStatusArrived += this.detectLogin;
+        FacebookSNSAgent.OnUserLoggedIn += this.onUserLoggedIn;
+        FacebookSNSAgent.OnUserLoggedOut += this.onUserLoggedOut;
+
+        StartCoroutine(_start());
+        Application.targetFrameRate = 60;
+        StaticVar.skin = PlayerPrefs.GetString("DefaultSkin", string.Empty);
+        try
+        {
+            StaticVar.skin = Encryption.Decrypt(StaticVar.skin);
+            if (StaticVar.skin.Contains(Synchronizer.deviceId))
+            {
+                StaticVar.skin = StaticVar.skin.Replace(Synchronizer.deviceId, string.Empty);
+            }
+            else
+            {
+                StaticVar.skin = "skin1";
+            }
+        }
+        catch (System.Exception)
+        {
+            StaticVar.skin = "skin1";
+            PlayerPrefs.SetString("DefaultSkin", Encryption.Encrypt("skin1" + Synchronizer.deviceId));
+        }
+
+        try
+        {
+            var skinInfo = PlayerPrefs.GetString("Skins", string.Empty);
+            if (skinInfo != string.Empty)
+            {
+                skinInfo = Encryption.Decrypt(skinInfo);
+                if (skinInfo.Contains(Synchronizer.deviceId))
+                {
+                    skinInfo = skinInfo.Replace(Synchronizer.deviceId, string.Empty);
+                    StaticVar.Skins = skinInfo;
+                }
+            }
+            else
+            {
+                JSON js = new JSON();
+                js["skin1"] = true;
+                StaticVar.Skins = js.serialized;
+                PlayerPrefs.SetString("Skins", Encryption.Encrypt(js.serialized + Synchronizer.deviceId));
+            }
+
+            if (PlayerPrefs.GetInt("Login", 0) == 0)
+            {
+                Synchronizer.Instance.uploadSkins();
+
+                if (PlayerPrefs.GetInt("LoadSkin", 0) == 0)
+                {
+                    Synchronizer.Instance.loadSkin();
+                }
+            }
+        }
+        catch (System.Exception)
+        {
+            JSON js = new JSON();
+            js["skin1"] = true;
+            StaticVar.Skins = js.serialized;
+            PlayerPrefs.SetString("Skins", Encryption.Encrypt(js.serialized + Synchronizer.deviceId));
+        }
+    }
+
+    private IEnumerator _start()
+    {
+        Synchronizer.Instance.init();
+        Synchronizer.Instance.initBanner();
+        if (PlayerPrefs.GetInt("Login") == 1)
+        {
+            FacebookSNS.Instance().DetectSSOLoginStatus();
+            logout.SetActive(true);
+            facebookButton.color = new Color(0.5f, 0.5f, 0.5f);
+        }
+        else
+        {
+            facebookButton.color = new Color(1, 1, 1);
+        }
+
+        if (PlayerPrefs.GetInt("Lauched") == 0)
+        {
+            var Gems = new AssemblingNumber("Gems");
+            var Lifes = new AssemblingNumber("Lifes");
+            Lifes.Value = 5;
+            Gems.Value = 12;
+            PlayerPrefs.SetString("Gems", Gems.encValue);
+            PlayerPrefs.SetString("Lifes", Lifes.encValue);
+            var sc1 = new AssemblingNumber("OpenLevel");
+            var sc2 = new AssemblingNumber("LastOpenedLevel");
+            sc1.Value = 1;
+            sc2.Value = 1;
+            PlayerPrefs.SetString("OpenLevel", sc1.encValue);
+            PlayerPrefs.SetString("LastOpenedLevel", sc2.encValue);
+            PlayerPrefs.SetInt("Lauched", 1);
+            PlayerPrefs.SetInt("Music", 1);
+            PlayerPrefs.SetInt("Sound", 1);
+            PlayerPrefs.Save();
+        }
+
+        StaticVar.tutorial = PlayerPrefs.GetInt("showTutorial", 0);
+        Synchronizer.Instance.registerPushNotificationID();
+
+        if (PlayerPrefs.GetInt("notAutoLoginGC", 0) == 1)
+        {
+            StaticVar.isAutoLoginGameCenter = false;
+        }
+        yield return new WaitForFixedUpdate();
+    }
+
+    void OnDestroy()
+    {
+        FacebookSNSAgent.OnSSOLoginStatusArrived -= this.detectLogin;
+        FacebookSNSAgent.OnUserLoggedIn -= this.onUserLoggedIn;
+        FacebookSNSAgent.OnUserLoggedOut -= this.onUserLoggedOut;
+    }
+
+    public void onUserLoggedOut()
+    {
+        logout.SetActive(false);
+        facebookButton.color = new Color(1, 1, 1);
+    }
+
+    public void onUserLoggedIn()
+    {
+        logout.SetActive(true);
+        facebookButton.color = new Color(0.5f, 0.5f, 0.5f);
+
+    }
+
+    public void detectLogin(bool loggedIn, int errorCode, int subErrorCode,
+                                string errorMessage)
+    {
+        if (!loggedIn)
+        {
+            logout.SetActive(false);
+            facebookButton.color = new Color(1, 1, 1);
+        }
+    }
+
+    public void Login()
+    {
+        SoundBase.Instance.audio.PlayOneShot(SoundBase.Instance.click);
+        if (logout.activeInHierarchy)
+        {
+            confirmation.SetActive(true);
+        }
+        else
+        {
+            StaticVar.isLoggedOut = false;
+            FacebookSNS.Instance().Login();
+        }
+    }
+
+    public void confirmYes(GameObject go)
+    {
+        SoundBase.Instance.audio.PlayOneShot(SoundBase.Instance.click);
+        Synchronizer.Instance.userInfo = null;
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetInt("Lauched", 1);
+        PlayerPrefs.SetInt("Music", 1);
+        PlayerPrefs.SetInt("Sound", 1);
+        var sc1 = new AssemblingNumber("OpenLevel");
+        var sc2 = new AssemblingNumber("LastOpenedLevel");
+        sc1.Value = 1;
+        sc2.Value = 1;
+        PlayerPrefs.SetString("OpenLevel", sc1.encValue);
+        PlayerPrefs.SetString("LastOpenedLevel", sc2.encValue);
+        PlayerPrefs.Save();
+        StaticVar.isLoggedOut = true;
+        FacebookSNS.Instance().Logout();
+        confirmation.SetActive(false);
+    }
+
+    public void confirmNo(GameObject go)
+    {
+        SoundBase.Instance.audio.PlayOneShot(SoundBase.Instance.click);
+        confirmation.SetActive(false);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
