@@ -128,7 +128,7 @@ public class PolyTypeObject{
 			switch( current ){
 				case PolyType.None   : return null;
 				case PolyType.String : return typeof(string);
-				case PolyType.Enum   : return enumValue.GetType();
+				case PolyType.Enum   : return enumValue.systemType;
 				case PolyType.Integer: return typeof(int);
 				case PolyType.Float  : return typeof(float);
 				case PolyType.Bool   : return typeof(bool);

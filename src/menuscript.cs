@@ -291,6 +291,7 @@ public class menuscript : MonoBehaviour
     public void onUserLoggedIn()
     {
         logout.SetActive(true);
+        PlayerPrefs.SetInt("Login", 1);
         facebookButton.color = new Color(0.5f, 0.5f, 0.5f);
 
     }

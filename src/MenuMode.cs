@@ -1,0 +1,1 @@
+public enum MenuMode { Play, Restart }

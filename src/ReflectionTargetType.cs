@@ -1,0 +1,1 @@
+public enum ReflectionTargetType { None, Property, Field, Method }

@@ -1,0 +1,3 @@
+public enum SyncStatus { Completed, Syncing }
+
+public enum ScreenshotStatus { None, Ready }
