@@ -76,7 +76,8 @@ namespace UnityEngine
 			MobileNativeDialog.open = null;
 		}
 
-		internal static GameObject[] Live() { return objects.ToArray(); }
+		/// <summary>Every object in the loaded scenes, active or not, in the order they were made.</summary>
+		public static GameObject[] Live() { return objects.ToArray(); }
 
 		static void Frame()
 		{
@@ -91,7 +92,7 @@ namespace UnityEngine
 				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { routines.Remove(c); continue; }
 				if (c.frame == frame) continue;
 				object wait = c.routine.Current;
-				if (wait is WaitForSeconds && frame / 60.0 < c.resumeAt - 1e-9) continue;
+				if (wait is WaitForSeconds && frame / 60.0 < c.resumeAt - 1e-6) continue;
 				if (wait is WWW && !((WWW)wait).isDone) continue;
 				routines.Remove(c);
 				Advance(c);
