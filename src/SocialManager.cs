@@ -30,7 +30,7 @@ public class SocialManager : MonoBehaviour {
 	public void init()
 	{
 		if(StaticVar.isAutoLoginGameCenter)
-			Social.localUser.Authenticate(success => Debug.Log("Game service sign-in: " + success));
+			Social.localUser.Authenticate(success => { });
 	}
 
 	public string getGameCenterId()
