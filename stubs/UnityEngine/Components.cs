@@ -38,10 +38,7 @@ namespace UnityEngine
 	}
 
 	[RequireComponent(typeof(MeshRenderer))]
-	public class TextMesh : Component
-	{
-		public string text;
-	}
+	public class TextMesh : Component { }
 
 	public class Collision2D { }
 }
