@@ -105,8 +105,8 @@ namespace UnityEngine
 
 		static IEnumerable<MonoBehaviour> Running()
 		{
-			return Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray())
-				.Where(b => b.awoken && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy).ToArray();
+			return Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
+				.Where(b => b.awoken && b.enabled && !b.destroyed).ToArray();
 		}
 
 		static void LoadPending()
