@@ -285,6 +285,7 @@ public class menuscript : MonoBehaviour
     public void onUserLoggedOut()
     {
         logout.SetActive(false);
+        Synchronizer.Instance.userInfo = new FacebookUserInfo();
         facebookButton.color = new Color(1, 1, 1);
     }
 
@@ -292,6 +293,7 @@ public class menuscript : MonoBehaviour
     {
         logout.SetActive(true);
         PlayerPrefs.SetInt("Login", 1);
+        Synchronizer.Instance.userInfo = FacebookSNS.Instance().userInfo;
         facebookButton.color = new Color(0.5f, 0.5f, 0.5f);
 
     }

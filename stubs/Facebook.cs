@@ -1,5 +1,7 @@
 // Stand-in of the Facebook sign-in and posting plug-in. Login and Logout raise the plug-in's events,
-// DetectSSOLoginStatus reports whether this run has logged in, and posted stories are kept.
+// DetectSSOLoginStatus reports whether this run has logged in, and posted stories are kept. The
+// signed-in player is a plain local player whose id is derived from the device id; it is there
+// after Login and gone after Logout.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,6 +26,7 @@ public class FacebookSNS
 {
 	static FacebookSNS instance;
 	public bool loggedIn;
+	public FacebookUserInfo userInfo;
 	/// <summary>Each story posted: recipient, name, caption, description, link, picture, actions.</summary>
 	public readonly List<string[]> stories = new List<string[]>();
 
@@ -33,6 +36,8 @@ public class FacebookSNS
 	public void Login()
 	{
 		loggedIn = true;
+		string id = "F" + SystemInfo.deviceUniqueIdentifier.Substring(0, 10);
+		userInfo = new FacebookUserInfo { id = id, firstName = "Player", name = "Local Player", email = id + "@localhost", profilePicture = "picture/" + id };
 		Host.Print("Facebook: logged in");
 		FacebookSNSAgent.LoggedIn();
 	}
@@ -40,6 +45,7 @@ public class FacebookSNS
 	public void Logout()
 	{
 		loggedIn = false;
+		userInfo = null;
 		Host.Print("Facebook: logged out");
 		FacebookSNSAgent.LoggedOut();
 	}

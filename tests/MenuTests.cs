@@ -1,5 +1,6 @@
 using System.Linq;
 using OnePF;
+using Parse;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -80,6 +81,8 @@ public class MenuTests : GameTest
 		Run(m.Login);
 		Assert.True(m.logout.activeSelf);
 		Assert.Equal(1, PlayerPrefs.GetInt("Login"));
+		Assert.NotNull(Sync.userInfo.id);
+		Assert.Equal(FacebookSNS.Instance().userInfo.id, Sync.userInfo.id);
 		Run(m.Login);
 		Assert.True(m.confirmation.activeSelf);
 		Run(() => m.confirmNo(null));
@@ -92,6 +95,8 @@ public class MenuTests : GameTest
 		Assert.False(FacebookSNS.Instance().loggedIn);
 		Assert.Equal(new[] { 0, 1, 1 }, new[] { "Gems", "OpenLevel", "LastOpenedLevel" }.Select(Num));
 		Assert.Equal(0, PlayerPrefs.GetInt("Login"));
+		Sync.trackEventPlay(3);
+		Assert.False(ParseAnalytics.events.Last().Value.ContainsKey("facebookId"));
 	}
 
 	[Fact]

@@ -14,10 +14,11 @@ using Xunit;
 
 public class SynchronizerTests : GameTest
 {
-	void SignInFacebook()
+	// Signs in as the player does, in the menu scene; the menu hands the plug-in's player to the Synchronizer.
+	static FacebookUserInfo SignInFacebook()
 	{
-		FacebookUserInfo u = Sync.userInfo;
-		u.id = "fb1"; u.firstName = "Ann"; u.name = "Ann Lee"; u.email = "ann@example.com"; u.profilePicture = "pic";
+		Run(Get<menuscript>("Menu").Login);
+		return Sync.userInfo;
 	}
 
 	[Fact]
@@ -41,11 +42,11 @@ public class SynchronizerTests : GameTest
 		StaticVar.skin = "skin2";
 		Run(Sync.uploadSkins);
 		Assert.Equal(H("h4shSk!n" + DeviceId + "{\"skin1\":true}skin2ouT"), Sent("updateSkin")["h"]);
-		SignInFacebook();
+		string id = SignInFacebook().id;
 		Run(Sync.uploadSkins);
 		IDictionary<string, object> sent = Sent("updateSkin");
 		Assert.Equal(new[] { "facebookId", "Skins", "defaultSkin", "h" }, sent.Keys);
-		Assert.Equal(H("h4shSk!nfb1{\"skin1\":true}skin2ouT"), sent["h"]);
+		Assert.Equal(H("h4shSk!n" + id + "{\"skin1\":true}skin2ouT"), sent["h"]);
 	}
 
 	[Fact]
@@ -102,11 +103,11 @@ public class SynchronizerTests : GameTest
 		Menu();
 		Seconds(0.2f);
 		Assert.Equal(DeviceId, Sent("saveUserNotFacebook")["deviceId"]);
-		SignInFacebook();
+		string id = SignInFacebook().id;
 		Define("saveUserFacebook", p => Answer(H("force" + 4 + 99 + "f0rC3sync"), "life", 4, "coin", 99));
 		Run(Sync.forceSyncUser);
 		Seconds(0.5f);
-		Assert.Equal("fb1", Sent("saveUserFacebook")["facebookId"]);
+		Assert.Equal(id, Sent("saveUserFacebook")["facebookId"]);
 		Assert.Equal(new[] { 99, 4 }, new[] { "Gems", "Lifes" }.Select(Num));
 		Define("saveUserFacebook", p => Answer("wrong", "life", 1, "coin", 1));
 		Run(Sync.forceSyncUser);
@@ -118,11 +119,11 @@ public class SynchronizerTests : GameTest
 	[Fact]
 	public void ScoresFromTheServerAreStoredWhenTheirHashIsRight()
 	{
-		PlayerPrefs.SetInt("Login", 1);
+		Menu();
+		FacebookUserInfo u = SignInFacebook();
 		Map();
-		SignInFacebook();
 		Define("getCoinAndLife", p => Answer(H("g3tC01N" + 30 + 2 + "4ndL!fes"), "coin", 30, "life", 2));
-		Func<int, int, string, ParseObject> score = (s, stage, hash) => Answer(hash ?? H("Fr!zZySc0re" + s + stage + "fb1fr!zzySc0re"), "score", s, "stage", stage);
+		Func<int, int, string, ParseObject> score = (s, stage, hash) => Answer(hash ?? H("Fr!zZySc0re" + s + stage + u.id + "fr!zzySc0re"), "score", s, "stage", stage);
 		Define("getScoreFromServer", p => new List<ParseObject> { score(1200, 1, null), score(3500, 2, null) });
 		Run(Sync.getScoreFromServer);
 		Seconds(1);
@@ -131,10 +132,10 @@ public class SynchronizerTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("dontLoad"));
 		IDictionary<string, object> sent = Sent("syncScore");
 		Assert.Equal(2, sent["total"]);
-		Assert.Equal(H("Fr!zZySc0re" + "3500" + "2" + "Ann" + "fb1" + SystemInfo.deviceModel + DeviceId + "pic" + "2" + "fr!zzySc0re"), ((IDictionary<string, object>)sent["a2"])["h"]);
+		Assert.Equal(H("Fr!zZySc0re" + "3500" + "2" + u.firstName + u.id + SystemInfo.deviceModel + DeviceId + u.profilePicture + "2" + "fr!zzySc0re"), ((IDictionary<string, object>)sent["a2"])["h"]);
 		Run(() => Sync.saveScore(1200, 1));
 		Seconds(0.2f);
-		Assert.Equal(H("Fr!zZySc0re" + "1200" + "1" + "Ann" + "fb1" + SystemInfo.deviceModel + DeviceId + "pic" + "1" + "fr!zzySc0re"), Sent("saveScore")["h"]);
+		Assert.Equal(H("Fr!zZySc0re" + "1200" + "1" + u.firstName + u.id + SystemInfo.deviceModel + DeviceId + u.profilePicture + "1" + "fr!zzySc0re"), Sent("saveScore")["h"]);
 		PlayerPrefs.SetInt("dontLoad", 0);
 		Define("getScoreFromServer", p => new List<ParseObject> { score(9000, 3, "wrong") });
 		Run(Sync.getScoreFromServer);
@@ -171,15 +172,15 @@ public class SynchronizerTests : GameTest
 			}
 		});
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
-		PlayerPrefs.SetInt("Login", 1);
+		Menu();
+		string id = SignInFacebook().id;
 		Map();
-		SignInFacebook();
 		Run(Sync.screenShot);
 		for (int i = 0; i < 500 && FacebookSNS.Instance().stories.Count == 0; i++) { Host.Step(1); Thread.Sleep(10); }
 		server.Stop();
 		Assert.True(serving.Wait(1000));
 		JSON sent = new JSON { serialized = body };
-		Assert.Equal("fb1", sent["id"]);
+		Assert.Equal(id, sent["id"]);
 		Assert.Equal(new byte[] { 0xFF, 0xD8 }, Convert.FromBase64String((string)sent["fileToUpload"]).Take(2));
 		Assert.EndsWith("/photos/abc.jpg", FacebookSNS.Instance().stories.Single()[5]);
 		Assert.Equal(ScreenshotStatus.Ready, Sync.screenshotStatus);
