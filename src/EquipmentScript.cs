@@ -123,6 +123,7 @@ public class EquipmentScript : MonoBehaviour {
 			try {
 				//testing if this skin exists
 				Spine.Skin testSkin = frizzy.skeleton.data.FindSkin (skin);
+				StaticVar.skin = str.ToLower ();
 				if (testSkin != null) {
 					frizzy.skeleton.SetSkin (testSkin);
 					frizzy.Update ();
@@ -130,7 +131,6 @@ public class EquipmentScript : MonoBehaviour {
 				}
 				// StaticVar.skin and "DefaultSkin" are saved even when Spine has no skin of that
 				// name. Only the visible skin and the upload depend on FindSkin.
-				StaticVar.skin = str.ToLower ();
 				PlayerPrefs.SetString("DefaultSkin" , Encryption.Encrypt(StaticVar.skin + Synchronizer.deviceId));
 			} catch (Exception) {
 

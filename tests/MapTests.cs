@@ -18,6 +18,7 @@ public class MapTests : GameTest
 		Run(() => e.changeCustom(e.Lock2));
 		Assert.Equal("2", e.frizzy.skeleton.Skin.name);
 		Assert.Equal("skin2" + DeviceId, Encryption.Decrypt(PlayerPrefs.GetString("DefaultSkin")));
+		Assert.Equal("skin2", Sent("updateSkin")["defaultSkin"]);
 		Assert.Equal(e.Lock2.transform.parent.localPosition + new Vector3(20, -25, 0), e.CheckList.transform.localPosition);
 		Run(() => e.changeCustom(e.Lock3));
 		Assert.True(e.SkinShop.activeSelf);
