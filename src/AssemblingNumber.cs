@@ -6,7 +6,6 @@ public class AssemblingNumber {
 
 	public string prefix;
 	public bool reSave;
-	int number;
 	string mark;
 
 	public AssemblingNumber(string key)
@@ -15,33 +14,25 @@ public class AssemblingNumber {
 		mark = key;
 	}
 
-	public int Value
-	{
-		get { return number; }
-		set { number = value; }
-	}
+	public int Value { get; set; }
 
 	public string encValue
 	{
-		get { return Encryption.Encrypt(prefix + ":" + number); }
+		get { return Encryption.Encrypt(prefix + ":" + Value); }
 		set
 		{
-			number = 0;
-			mark = prefix;
-			reSave = false;
+			clear(false);
 			if (string.IsNullOrEmpty(value)) return;
 			try
 			{
 				string text = Encryption.Decrypt(value);
 				int colon = text.LastIndexOf(':');
 				mark = colon < 0 ? null : text.Substring(0, colon);
-				number = int.Parse(text.Substring(colon + 1));
+				Value = int.Parse(text.Substring(colon + 1));
 			}
 			catch (Exception)
 			{
-				number = 0;
-				mark = prefix;
-				reSave = true;
+				clear(true);
 			}
 		}
 	}
@@ -60,9 +51,14 @@ public class AssemblingNumber {
 	public bool checkPrefix()
 	{
 		if (mark == prefix) return true;
-		number = 0;
-		mark = prefix;
-		reSave = true;
+		clear(true);
 		return false;
+	}
+
+	void clear(bool resave)
+	{
+		Value = 0;
+		mark = prefix;
+		reSave = resave;
 	}
 }
