@@ -35,7 +35,13 @@ public class Sequence
 					if (e.waitDelay && e.delay > 0) {
 						yield return new WaitForSeconds(e.delay);
 					}
-					e.Play();
+					try {
+						e.Play();
+					} catch {
+						// A failed element ends the sequence, which may then play again.
+						e.isPlaying = isPlaying = false;
+						throw;
+					}
 					if (e.waitDuration && e.duration > 0) {
 						yield return new WaitForSeconds(e.duration);
 					}

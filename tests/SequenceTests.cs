@@ -46,6 +46,13 @@ public class SequenceTests : GameTest
 		Host.Step(1);
 		Assert.Equal(new object[] { "ping", 3, MenuMode.Restart }, probe.calls);
 		Assert.Single(Host.Live());
+		// An element whose value does not fit its member fails, and the sequence can play again.
+		SequenceElement wrong = Element(go, "field", ReflectionTargetType.Field, "text");
+		player.sequenceArray[0].elementArray = new[] { wrong };
+		Run(player.Play);
+		wrong.argTarget = 2f;
+		Run(player.Play);
+		Assert.Equal(2f, probe.field);
 	}
 
 	[Fact]
