@@ -157,8 +157,8 @@ public class SequenceElement
 								methodInfo.Invoke(c, new object[] { PolyTypeObject.Lerp(startValue, value, t, polyType) });
 							}, easeCurveType);
 			} else {
-				// A null value invokes with no arguments, matching the parameterless lookup above.
-				methodInfo.Invoke(c, value != null ? new[] { value } : null);
+				// A null type invokes with no arguments, matching the parameterless lookup above.
+				methodInfo.Invoke(c, valueType != null ? new[] { value } : null);
 			}
 		}
 		return true;
