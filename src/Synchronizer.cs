@@ -818,7 +818,11 @@ public class Synchronizer : MonoBehaviour
 		if((userInfo.id != null) && (userInfo.id != string.Empty))
 			instance.StartCoroutine(_syncFacebook());
 		else
+		{
+			// the not-Facebook sync runs only while the status is Completed
+			facebookIdSyncStatus = SyncStatus.Completed;
 			instance.StartCoroutine(_syncNotFacebook());
+		}
 
 		yield return new WaitForFixedUpdate();
 	}

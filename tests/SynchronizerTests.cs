@@ -103,6 +103,9 @@ public class SynchronizerTests : GameTest
 		Menu();
 		Seconds(0.2f);
 		Assert.Equal(DeviceId, Sent("saveUserNotFacebook")["deviceId"]);
+		Run(Sync.forceSyncUser);
+		Seconds(0.5f);
+		Assert.Equal(2, ParseCloud.calls.Count(c => c.Key == "saveUserNotFacebook"));
 		string id = SignInFacebook().id;
 		Define("saveUserFacebook", p => Answer(H("force" + 4 + 99 + "f0rC3sync"), "life", 4, "coin", 99));
 		Run(Sync.forceSyncUser);
