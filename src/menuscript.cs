@@ -330,6 +330,12 @@ public class menuscript : MonoBehaviour
         PlayerPrefs.SetInt("Lauched", 1);
         PlayerPrefs.SetInt("Music", 1);
         PlayerPrefs.SetInt("Sound", 1);
+        var Gems = new AssemblingNumber("Gems");
+        var Lifes = new AssemblingNumber("Lifes");
+        Lifes.Value = 5;
+        Gems.Value = 12;
+        PlayerPrefs.SetString("Gems", Gems.encValue);
+        PlayerPrefs.SetString("Lifes", Lifes.encValue);
         var sc1 = new AssemblingNumber("OpenLevel");
         var sc2 = new AssemblingNumber("LastOpenedLevel");
         sc1.Value = 1;

@@ -93,7 +93,7 @@ public class MenuTests : GameTest
 		Assert.False(m.confirmation.activeSelf);
 		Assert.False(m.logout.activeSelf);
 		Assert.False(FacebookSNS.Instance().loggedIn);
-		Assert.Equal(new[] { 0, 1, 1 }, new[] { "Gems", "OpenLevel", "LastOpenedLevel" }.Select(Num));
+		Assert.Equal(new[] { 12, 5, 1, 1 }, new[] { "Gems", "Lifes", "OpenLevel", "LastOpenedLevel" }.Select(Num));
 		Assert.Equal(0, PlayerPrefs.GetInt("Login"));
 		Sync.trackEventPlay(3);
 		Assert.False(ParseAnalytics.events.Last().Value.ContainsKey("facebookId"));
