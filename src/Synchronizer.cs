@@ -150,13 +150,13 @@ public class Synchronizer : MonoBehaviour
 							foreach(ParseObject p in task.Result)
 							{
 								StaticVar.removeAds = 1;
-								listPref.Add("RA",Encryption.Encrypt(deviceId));
+								lock(listPref) listPref["RA"] = Encryption.Encrypt(deviceId);
 								break;
 							}
 							
 							if(StaticVar.removeAds == -1)
 							{
-								listPref.Add("RA",string.Empty);
+								lock(listPref) listPref["RA"] = string.Empty;
 							}
 						}
 					});
@@ -175,13 +175,13 @@ public class Synchronizer : MonoBehaviour
 							foreach(ParseObject p in task.Result)
 							{
 								StaticVar.removeAds = 1;
-								listPref.Add("RA",Encryption.Encrypt(deviceId));
+								lock(listPref) listPref["RA"] = Encryption.Encrypt(deviceId);
 								break;
 							}
 							
 							if(StaticVar.removeAds == -1)
 							{
-								listPref.Add("RA",string.Empty);
+								lock(listPref) listPref["RA"] = string.Empty;
 							}
 						}
 					});
@@ -201,13 +201,13 @@ public class Synchronizer : MonoBehaviour
 						foreach(ParseObject p in task.Result)
 						{
 							StaticVar.removeAds = 1;
-							listPref.Add("RA",Encryption.Encrypt(deviceId));
+							lock(listPref) listPref["RA"] = Encryption.Encrypt(deviceId);
 							break;
 						}
 						
 						if(StaticVar.removeAds == -1)
 						{
-							listPref.Add("RA",string.Empty);
+							lock(listPref) listPref["RA"] = string.Empty;
 						}
 					}
 				});
@@ -938,7 +938,7 @@ public class Synchronizer : MonoBehaviour
 
 					if (Encryption.SHA256(forceH) == result.ObjectId)
 					{
-						paramsForceSync.Add(result);
+						lock(paramsForceSync) paramsForceSync.Add(result);
 					} 
 					else 
 					{
@@ -1008,7 +1008,7 @@ public class Synchronizer : MonoBehaviour
 	
 						if (Encryption.SHA256(forceH) == result.ObjectId)
 						{
-							paramsForceSync.Add(result);
+							lock(paramsForceSync) paramsForceSync.Add(result);
 						}
 					}
 				}
@@ -1289,7 +1289,7 @@ public class Synchronizer : MonoBehaviour
 				}
 				else if (taskfbSync.IsCompleted) 
 				{
-					actions.Add("_getCoinAndLife");
+					lock(actions) actions.Add("_getCoinAndLife");
 				}
 			});
 		}
@@ -1347,12 +1347,14 @@ public class Synchronizer : MonoBehaviour
 					result.Get<string>("deviceId") + result.Get<int>("claimCoin") + "3nd";
 				if(result.Get<string>("h") == Encryption.SHA256(forH))
 				{
+					lock(achievements)
 					if(!achievements.ContainsKey(result.Get<string>("achievementId")))
 						achievements.Add(result.Get<string>("achievementId"),result);
 				}
 				else if(result.ObjectId == "claimed")
 				{
 					result["claimCoin"] = 0;
+					lock(achievements)
 					if(!achievements.ContainsKey(result.Get<string>("achievementId")))
 						achievements.Add(result.Get<string>("achievementId"),result);
 				}
@@ -1382,7 +1384,7 @@ public class Synchronizer : MonoBehaviour
 			gems.Value += obj.Get<int>("claimCoin");
 			PlayerPrefs.SetString(gems.prefix,gems.encValue);
 			PlayerPrefs.SetInt(key,1);
-			achievements.Remove(key);
+			lock(achievements) achievements.Remove(key);
 			if(InitScript.Instance != null)
 				InitScript.Instance.reloadLifeAndGems();
 		}
@@ -1405,7 +1407,7 @@ public class Synchronizer : MonoBehaviour
 			if (taskCoinAndLife.IsFaulted)
 			{
 				Debug.Log("failed to fetch coin life");
-				actions.Add("_userFacebookNotFound");
+				lock(actions) actions.Add("_userFacebookNotFound");
 			}
 			else if (taskCoinAndLife.IsCompleted) 
 			{
@@ -1414,7 +1416,7 @@ public class Synchronizer : MonoBehaviour
 				forHash = "g3tC01N"+result.Get<int>("coin").ToString()+result.Get<int>("life").ToString()+"4ndL!fes";
 				if(result.ObjectId == Encryption.SHA256(forHash))
 				{
-					paramCoinAndLife.Add(result);
+					lock(paramCoinAndLife) paramCoinAndLife.Add(result);
 				}
 				else
 				{
@@ -1503,7 +1505,7 @@ public class Synchronizer : MonoBehaviour
 			{
 				Debug.Log("ready to fetch score from Server");
 				IList<ParseObject> result = taskScoreFromServer.Result;
-				paramsProc.Add(result);
+				lock(paramsProc) paramsProc.Add(result);
 			}
 
 		});
@@ -1741,18 +1743,21 @@ public class Synchronizer : MonoBehaviour
 			return;
 		}
 
+		lock(paramsProc)
 		if(paramsProc.Count > 0)
 		{
 			instance.StartCoroutine(syncProcessFromServer(paramsProc[0]));
 			paramsProc.Remove(paramsProc[0]);
 		}
 
+		lock(paramsForceSync)
 		if(paramsForceSync.Count > 0)
 		{
 			instance.StartCoroutine(syncForce(paramsForceSync[0]));
 			paramsForceSync.Remove(paramsForceSync[0]);
 		}
 
+		lock(paramCoinAndLife)
 		if(paramCoinAndLife.Count > 0)
 		{
 			instance.StartCoroutine(syncCoinAndLife(paramCoinAndLife[0]));
@@ -1764,6 +1769,7 @@ public class Synchronizer : MonoBehaviour
 			instance.StartCoroutine(_addCoin(paramAddCoin));
 			paramAddCoin = 0;
 		}
+		lock(actions)
 		if(actions.Count > 0)
 		{
 			if(actions[0] == "_userFacebookNotFound")
@@ -1777,6 +1783,7 @@ public class Synchronizer : MonoBehaviour
 				actions.Clear();
 			}
 		}
+		lock(listPref)
 		if(listPref.Count > 0)
 		{
 			foreach(KeyValuePair<string, string> kv in listPref)
@@ -1789,6 +1796,7 @@ public class Synchronizer : MonoBehaviour
 			listPref.Clear();
 		}
 
+		lock(achievements)
 		if(achievements.Count > 0)
 		{
 			foreach(KeyValuePair<string, ParseObject> kv in achievements)
