@@ -1074,7 +1074,7 @@ public class Synchronizer : MonoBehaviour
         {
 			if (t.IsFaulted)
 			{
-				Debug.Log("fault : " + t.Result);
+				Debug.Log("fault : " + t.Exception.Message);
 			}
 			else if (t.IsCompleted) 
 			{
