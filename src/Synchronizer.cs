@@ -1591,7 +1591,7 @@ public class Synchronizer : MonoBehaviour
 			if(Application.loadedLevelName == "map")
 				Application.LoadLevel("map");
 		}
-		for(int i = 1; i < 131; i++)
+		for(int i = 1; i <= 175; i++)
 		{
 			string key = "Score"+i.ToString();
 			AssemblingNumber temp = new AssemblingNumber(key);
