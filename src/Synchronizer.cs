@@ -1235,7 +1235,8 @@ public class Synchronizer : MonoBehaviour
 					}
 				}
 				paramAddCoin = GetCoin;
-				trackEditedData("getCoinScreenshotEvent");
+				if(GetCoin == 0)
+					trackEditedData("getCoinScreenshotEvent");
 			}
 		});
 		yield return new WaitForFixedUpdate();
