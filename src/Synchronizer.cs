@@ -687,7 +687,7 @@ public class Synchronizer : MonoBehaviour
 		dict["deviceId"] = deviceId;
 		dict["deviceOS"] = deviceOS;
 		dict["function"] = param;
-		ParseAnalytics.TrackEventAsync("tryingEditData",dict);
+		ParseAnalytics.TrackEventAsync("adsOrMoregames",dict);
 	}
 
 	public void trackEventData(string param)

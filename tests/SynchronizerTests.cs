@@ -77,7 +77,7 @@ public class SynchronizerTests : GameTest
 		Sync.trackEventData("opened");
 		Sync.trackEditedData("edited");
 		KeyValuePair<string, IDictionary<string, string>>[] events = ParseAnalytics.events.Skip(ParseAnalytics.events.Count - 4).ToArray();
-		Assert.Equal(new[] { "play", "tryingEditData", "eventData", "tryingEditData" }, events.Select(e => e.Key));
+		Assert.Equal(new[] { "play", "adsOrMoregames", "eventData", "tryingEditData" }, events.Select(e => e.Key));
 		Assert.Equal(new[] { "4", "ads", "opened", "edited" }, new[] { events[0].Value["level"], events[1].Value["function"], events[2].Value["event"], events[3].Value["function"] });
 		Assert.All(events, e => Assert.Equal(DeviceId, e.Value["deviceId"]));
 		Assert.All(events, e => Assert.Equal(SystemInfo.operatingSystem, e.Value["deviceOS"]));
