@@ -68,7 +68,7 @@ public class Synchronizer : MonoBehaviour
 
 	public void loadAds()
 	{
-		if(UnityEngine.Random.Range(1,2) == 1)
+		if(UnityEngine.Random.Range(1,3) == 1)
 		{
 			int index = UnityEngine.Random.Range(0,4);
 			if(index > 3) index = 0;

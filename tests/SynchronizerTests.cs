@@ -25,7 +25,8 @@ public class SynchronizerTests : GameTest
 	public void AdsShowOnceWhenCached()
 	{
 		Menu();
-		Run(Sync.loadAds);
+		// loadAds caches an ad one time in two.
+		for (int i = 0; i < 20 && Sync.currentAdsLocation == null; i++) Run(Sync.loadAds);
 		Run(Sync.showAds);
 		Run(Sync.showAds);
 		Run(Sync.showMoreApps);
