@@ -1162,6 +1162,7 @@ public class Synchronizer : MonoBehaviour
         JPGEncoder jpg = new JPGEncoder(texture, 80f);
         while(!jpg.isDone)
             yield return new WaitForFixedUpdate();
+        Destroy(texture);
         
         if(jpg.isDone) 
         {
