@@ -35,34 +35,34 @@ public class menuscript : MonoBehaviour
                     var key = s + i;
                     if (PlayerPrefs.GetInt(key, -11) != -11)
                     {
-                        var scExc = new AssemblingNumber(key);
-                        scExc.Value = PlayerPrefs.GetInt(key, 0);
+                        var converted = new AssemblingNumber(key);
+                        converted.Value = PlayerPrefs.GetInt(key, 0);
                         PlayerPrefs.DeleteKey(key);
-                        PlayerPrefs.SetString(key, scExc.encValue);
+                        PlayerPrefs.SetString(key, converted.encValue);
                     }
                     else
                     {
-                        var exc = new AssemblingNumber(key);
-                        exc.encValue = PlayerPrefs.GetString(key, string.Empty);
-                        if (exc.Value > 0)
+                        var stored = new AssemblingNumber(key);
+                        stored.encValue = PlayerPrefs.GetString(key, string.Empty);
+                        if (stored.Value > 0)
                         {
-                            if (!exc.hasPrefix())
+                            if (!stored.hasPrefix())
                             {
-                                exc.addPrefix();
-                                PlayerPrefs.SetString(key, exc.encValue);
+                                stored.addPrefix();
+                                PlayerPrefs.SetString(key, stored.encValue);
                             }
-                            else if (!exc.checkPrefix())
+                            else if (!stored.checkPrefix())
                             {
-                                PlayerPrefs.SetString(key, exc.encValue);
+                                PlayerPrefs.SetString(key, stored.encValue);
                             }
                         }
 
-                        if (exc.reSave)
+                        if (stored.reSave)
                         {
-                            PlayerPrefs.SetString(key, exc.encValue);
+                            PlayerPrefs.SetString(key, stored.encValue);
                         }
 
-                        if (exc.Value > 0 && i > StaticVar.lastOpenedLevel.Value)
+                        if (stored.Value > 0 && i > StaticVar.lastOpenedLevel.Value)
                         {
                             StaticVar.lastOpenedLevel.Value = i;
                         }
@@ -73,29 +73,29 @@ public class menuscript : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt(s, -11) != -11)
                 {
-                    var scExc = new AssemblingNumber(s);
-                    scExc.Value = (PlayerPrefs.GetInt(s, 1));
+                    var converted = new AssemblingNumber(s);
+                    converted.Value = (PlayerPrefs.GetInt(s, 1));
                     PlayerPrefs.DeleteKey(s);
-                    PlayerPrefs.SetString(s, scExc.encValue);
+                    PlayerPrefs.SetString(s, converted.encValue);
                 }
                 else
                 {
-                    var exc = new AssemblingNumber(s);
-                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
-                    if (!exc.hasPrefix())
+                    var stored = new AssemblingNumber(s);
+                    stored.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!stored.hasPrefix())
                     {
-                        exc.addPrefix();
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        stored.addPrefix();
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
-                    else if (!exc.checkPrefix())
+                    else if (!stored.checkPrefix())
                     {
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
 
-                    if (exc.reSave)
+                    if (stored.reSave)
                     {
-                        exc.Value = 1;
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        stored.Value = 1;
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
                 }
             }
@@ -103,29 +103,29 @@ public class menuscript : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt(s, -11) != -11)
                 {
-                    var scExc = new AssemblingNumber(s);
-                    scExc.Value = (PlayerPrefs.GetInt(s, 1));
+                    var converted = new AssemblingNumber(s);
+                    converted.Value = (PlayerPrefs.GetInt(s, 1));
                     PlayerPrefs.DeleteKey(s);
-                    PlayerPrefs.SetString(s, scExc.encValue);
+                    PlayerPrefs.SetString(s, converted.encValue);
                 }
                 else
                 {
-                    var exc = new AssemblingNumber(s);
-                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
-                    if (!exc.hasPrefix())
+                    var stored = new AssemblingNumber(s);
+                    stored.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!stored.hasPrefix())
                     {
-                        exc.addPrefix();
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        stored.addPrefix();
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
-                    else if (!exc.checkPrefix())
+                    else if (!stored.checkPrefix())
                     {
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
 
-                    if (exc.reSave)
+                    if (stored.reSave)
                     {
-                        exc.Value = 1;
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        stored.Value = 1;
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
                 }
             }
@@ -133,28 +133,28 @@ public class menuscript : MonoBehaviour
             {
                 if (PlayerPrefs.GetInt(s, -11) != -11)
                 {
-                    var scExc = new AssemblingNumber(s);
-                    scExc.Value = PlayerPrefs.GetInt(s, 0);
+                    var converted = new AssemblingNumber(s);
+                    converted.Value = PlayerPrefs.GetInt(s, 0);
                     PlayerPrefs.DeleteKey(s);
-                    PlayerPrefs.SetString(s, scExc.encValue);
+                    PlayerPrefs.SetString(s, converted.encValue);
                 }
                 else
                 {
-                    var exc = new AssemblingNumber(s);
-                    exc.encValue = PlayerPrefs.GetString(s, string.Empty);
-                    if (!exc.hasPrefix())
+                    var stored = new AssemblingNumber(s);
+                    stored.encValue = PlayerPrefs.GetString(s, string.Empty);
+                    if (!stored.hasPrefix())
                     {
-                        exc.addPrefix();
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        stored.addPrefix();
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
-                    else if (!exc.checkPrefix())
+                    else if (!stored.checkPrefix())
                     {
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
 
-                    if (exc.reSave)
+                    if (stored.reSave)
                     {
-                        PlayerPrefs.SetString(s, exc.encValue);
+                        PlayerPrefs.SetString(s, stored.encValue);
                     }
                 }
             }
@@ -253,12 +253,12 @@ public class menuscript : MonoBehaviour
             Gems.Value = 12;
             PlayerPrefs.SetString("Gems", Gems.encValue);
             PlayerPrefs.SetString("Lifes", Lifes.encValue);
-            var sc1 = new AssemblingNumber("OpenLevel");
-            var sc2 = new AssemblingNumber("LastOpenedLevel");
-            sc1.Value = 1;
-            sc2.Value = 1;
-            PlayerPrefs.SetString("OpenLevel", sc1.encValue);
-            PlayerPrefs.SetString("LastOpenedLevel", sc2.encValue);
+            var openLevel = new AssemblingNumber("OpenLevel");
+            var lastOpenedLevel = new AssemblingNumber("LastOpenedLevel");
+            openLevel.Value = 1;
+            lastOpenedLevel.Value = 1;
+            PlayerPrefs.SetString("OpenLevel", openLevel.encValue);
+            PlayerPrefs.SetString("LastOpenedLevel", lastOpenedLevel.encValue);
             PlayerPrefs.SetInt("Lauched", 1);
             PlayerPrefs.SetInt("Music", 1);
             PlayerPrefs.SetInt("Sound", 1);
@@ -336,12 +336,12 @@ public class menuscript : MonoBehaviour
         Gems.Value = 12;
         PlayerPrefs.SetString("Gems", Gems.encValue);
         PlayerPrefs.SetString("Lifes", Lifes.encValue);
-        var sc1 = new AssemblingNumber("OpenLevel");
-        var sc2 = new AssemblingNumber("LastOpenedLevel");
-        sc1.Value = 1;
-        sc2.Value = 1;
-        PlayerPrefs.SetString("OpenLevel", sc1.encValue);
-        PlayerPrefs.SetString("LastOpenedLevel", sc2.encValue);
+        var openLevel = new AssemblingNumber("OpenLevel");
+        var lastOpenedLevel = new AssemblingNumber("LastOpenedLevel");
+        openLevel.Value = 1;
+        lastOpenedLevel.Value = 1;
+        PlayerPrefs.SetString("OpenLevel", openLevel.encValue);
+        PlayerPrefs.SetString("LastOpenedLevel", lastOpenedLevel.encValue);
         PlayerPrefs.Save();
         StaticVar.isLoggedOut = true;
         FacebookSNS.Instance().Logout();
