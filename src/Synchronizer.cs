@@ -567,9 +567,9 @@ public class Synchronizer : MonoBehaviour
 						PlayerPrefs.DeleteKey(key);
 						continue;
 					}
-					AssemblingNumber cOpenLevel = new AssemblingNumber(key);
-					cOpenLevel.Value = tempJSON.ToInt(key);
-					int tempScore = cOpenLevel.Value;
+					AssemblingNumber score = new AssemblingNumber(key);
+					score.Value = tempJSON.ToInt(key);
+					int tempScore = score.Value;
 					int star = 0;
 					XmlNodeList elemList = doc.GetElementsByTagName(key);
 
@@ -588,7 +588,7 @@ public class Synchronizer : MonoBehaviour
 
 						string keyStars = string.Format("Level.{0:000}.StarsCount",i);
 						PlayerPrefs.SetInt(keyStars,star);
-						PlayerPrefs.SetString(key,cOpenLevel.encValue);
+						PlayerPrefs.SetString(key,score.encValue);
 					}
 				}
 			}
@@ -877,38 +877,38 @@ public class Synchronizer : MonoBehaviour
 	IEnumerator _syncFacebook()
 	{
 		yield return new WaitForSeconds(0.1f);
-		Dictionary<string, object> fbid = new Dictionary<string, object>();
-		fbid["facebookId"] = userInfo.id;
-		fbid["name"] = userInfo.firstName;
-		fbid["fullName"] = userInfo.name;
+		Dictionary<string, object> dictUser = new Dictionary<string, object>();
+		dictUser["facebookId"] = userInfo.id;
+		dictUser["name"] = userInfo.firstName;
+		dictUser["fullName"] = userInfo.name;
 		if(userInfo.email != null)
-			fbid["email"] = userInfo.email.ToString();
+			dictUser["email"] = userInfo.email.ToString();
 		else
-			fbid["email"] = string.Empty;
+			dictUser["email"] = string.Empty;
 
 		AssemblingNumber life = new AssemblingNumber("Lifes");
 		AssemblingNumber coin = new AssemblingNumber("Gems");
 		life.encValue = PlayerPrefs.GetString("Lifes",string.Empty);
 		coin.encValue = PlayerPrefs.GetString("Gems",string.Empty);
 		
-		fbid["life"] = life.Value;
-		fbid["coin"] = coin.Value;
+		dictUser["life"] = life.Value;
+		dictUser["coin"] = coin.Value;
 
-		fbid["picture"] = userInfo.profilePicture;
-		fbid["device"] = SystemInfo.deviceModel;
+		dictUser["picture"] = userInfo.profilePicture;
+		dictUser["device"] = SystemInfo.deviceModel;
 
 		AssemblingNumber openLevel = new AssemblingNumber("OpenLevel");
 		AssemblingNumber lastOpenedLevel = new AssemblingNumber("LastOpenedLevel");
 		openLevel.encValue = PlayerPrefs.GetString(openLevel.prefix,string.Empty);
 		lastOpenedLevel.encValue = PlayerPrefs.GetString(lastOpenedLevel.prefix,string.Empty);
 		
-		fbid["deviceId"] = deviceId;
-		fbid["deviceOS"] = deviceOS;
-		fbid["openLevel"] = openLevel.Value;
-		fbid["lastOpenedLevel"] = lastOpenedLevel.Value;
+		dictUser["deviceId"] = deviceId;
+		dictUser["deviceOS"] = deviceOS;
+		dictUser["openLevel"] = openLevel.Value;
+		dictUser["lastOpenedLevel"] = lastOpenedLevel.Value;
 
 		string forHash = "Fr!zZy";
-		foreach(KeyValuePair<string, object> kv in fbid)
+		foreach(KeyValuePair<string, object> kv in dictUser)
 		{
 			if(kv.Value == null)
 			{
@@ -918,9 +918,9 @@ public class Synchronizer : MonoBehaviour
 			forHash += kv.Value.ToString();
 		}
 		forHash += "fr!zzy";
-		fbid["h"] = Encryption.SHA256(forHash);
+		dictUser["h"] = Encryption.SHA256(forHash);
 
-		ParseCloud.CallFunctionAsync<ParseObject>("saveUserFacebook",fbid).ContinueWith(taskfbSync => 
+		ParseCloud.CallFunctionAsync<ParseObject>("saveUserFacebook",dictUser).ContinueWith(taskfbSync => 
         {
 			if (taskfbSync.IsFaulted || taskfbSync.IsCanceled)
 			{
@@ -956,29 +956,29 @@ public class Synchronizer : MonoBehaviour
 		yield return new WaitForSeconds(0.1f);
 		while(facebookIdSyncStatus == SyncStatus.Completed)
 		{
-			Dictionary<string, object> fbid = new Dictionary<string, object>();
+			Dictionary<string, object> dictUser = new Dictionary<string, object>();
 			// coin and life
 			AssemblingNumber life = new AssemblingNumber("Lifes");
 			AssemblingNumber coin = new AssemblingNumber("Gems");
 			life.encValue = PlayerPrefs.GetString("Lifes",string.Empty);
 			coin.encValue = PlayerPrefs.GetString("Gems",string.Empty);
 
-			fbid["life"] = life.Value;
-			fbid["coin"] = coin.Value;
+			dictUser["life"] = life.Value;
+			dictUser["coin"] = coin.Value;
 			
-			fbid["device"] = SystemInfo.deviceModel;
+			dictUser["device"] = SystemInfo.deviceModel;
 
 			AssemblingNumber openLevel = new AssemblingNumber("OpenLevel");
 			AssemblingNumber lastOpenedLevel = new AssemblingNumber("LastOpenedLevel");
 			openLevel.encValue = PlayerPrefs.GetString(openLevel.prefix,string.Empty);
 			lastOpenedLevel.encValue = PlayerPrefs.GetString(lastOpenedLevel.prefix,string.Empty);
 			
-			fbid["deviceId"] = deviceId;
-			fbid["deviceOS"] = deviceOS;
-			fbid["openLevel"] = openLevel.Value;
-			fbid["lastOpenedLevel"] = lastOpenedLevel.Value;
+			dictUser["deviceId"] = deviceId;
+			dictUser["deviceOS"] = deviceOS;
+			dictUser["openLevel"] = openLevel.Value;
+			dictUser["lastOpenedLevel"] = lastOpenedLevel.Value;
 			string forHash = "Fr!zZy";
-			foreach(KeyValuePair<string, object> kv in fbid)
+			foreach(KeyValuePair<string, object> kv in dictUser)
 			{
 				if(kv.Value == null)
 				{
@@ -988,9 +988,9 @@ public class Synchronizer : MonoBehaviour
 				forHash += kv.Value.ToString();
 			}
 			forHash += "fr!zzy";
-			fbid["h"] = Encryption.SHA256(forHash);
+			dictUser["h"] = Encryption.SHA256(forHash);
 
-			ParseCloud.CallFunctionAsync<ParseObject>("saveUserNotFacebook",fbid).ContinueWith(taskSyncNotFacebook => 
+			ParseCloud.CallFunctionAsync<ParseObject>("saveUserNotFacebook",dictUser).ContinueWith(taskSyncNotFacebook => 
 	        {
 				if (taskSyncNotFacebook.IsFaulted || taskSyncNotFacebook.IsCanceled)
 				{
@@ -1093,12 +1093,12 @@ public class Synchronizer : MonoBehaviour
 	}
 
 	
-	public void showLoading(string txt, int c, float timeToHide)
+	public void showLoading(string txt, int colorIndex, float timeToHide)
 	{
-		Color[] co = new Color[3];
-		co[0] = new Color(1,244.0f/255.0f,99.0f/255.0f);
-		co[1] = new Color(75.0f/255.0f,244.0f/255.0f,51.0f/255.0f);
-		co[2] = new Color(1,51.0f/255.0f,89.0f/255.0f);
+		Color[] colors = new Color[3];
+		colors[0] = new Color(1,244.0f/255.0f,99.0f/255.0f);
+		colors[1] = new Color(75.0f/255.0f,244.0f/255.0f,51.0f/255.0f);
+		colors[2] = new Color(1,51.0f/255.0f,89.0f/255.0f);
 		if(InitScript.Instance != null)
 			if(Application.loadedLevelName == "map")
 		{
@@ -1108,7 +1108,7 @@ public class Synchronizer : MonoBehaviour
 					InitScript.Instance.loadingText.text = "Please Wait . . .";
 				else
 					InitScript.Instance.loadingText.text = txt;
-				InitScript.Instance.loadingText.color = co[c];
+				InitScript.Instance.loadingText.color = colors[colorIndex];
 			}
 			if(InitScript.Instance.loadingSS != null)
 				InitScript.Instance.loadingSS.SetActive(true);
@@ -1121,12 +1121,12 @@ public class Synchronizer : MonoBehaviour
 		hideLoading();
 	}
 
-	public void showLoading(string txt, int c = 0)
+	public void showLoading(string txt, int colorIndex = 0)
 	{
-		Color[] co = new Color[3];
-		co[0] = new Color(1,244.0f/255.0f,99.0f/255.0f);
-		co[1] = new Color(75.0f/255.0f,244.0f/255.0f,51.0f/255.0f);
-		co[2] = new Color(1,51.0f/255.0f,89.0f/255.0f);
+		Color[] colors = new Color[3];
+		colors[0] = new Color(1,244.0f/255.0f,99.0f/255.0f);
+		colors[1] = new Color(75.0f/255.0f,244.0f/255.0f,51.0f/255.0f);
+		colors[2] = new Color(1,51.0f/255.0f,89.0f/255.0f);
 		if(InitScript.Instance != null)
 			if(Application.loadedLevelName == "map")
 		{
@@ -1136,7 +1136,7 @@ public class Synchronizer : MonoBehaviour
 					InitScript.Instance.loadingText.text = "Please Wait . . .";
 				else
 					InitScript.Instance.loadingText.text = txt;
-				InitScript.Instance.loadingText.color = co[c];
+				InitScript.Instance.loadingText.color = colors[colorIndex];
 			}
 			if(InitScript.Instance.loadingSS != null)
 				InitScript.Instance.loadingSS.SetActive(true);
@@ -1205,22 +1205,22 @@ public class Synchronizer : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 
-		Dictionary<string, object> dictScore = new Dictionary<string, object>();
-		dictScore.Add("facebookId",userInfo.id);
-		dictScore.Add("storyId",storyId);
+		Dictionary<string, object> dictEvent = new Dictionary<string, object>();
+		dictEvent.Add("facebookId",userInfo.id);
+		dictEvent.Add("storyId",storyId);
 		string forHash = "evEnT"+userInfo.id+"12345678901234567890"+"fr!Fr!zzYco!n";
-		dictScore.Add("h",Encryption.SHA256(forHash));
+		dictEvent.Add("h",Encryption.SHA256(forHash));
 
-		ParseCloud.CallFunctionAsync<ParseObject>("screenshotEvent",dictScore).ContinueWith(taskCoinAndLife => 
+		ParseCloud.CallFunctionAsync<ParseObject>("screenshotEvent",dictEvent).ContinueWith(taskScreenshotEvent => 
         {
-			if (taskCoinAndLife.IsFaulted)
+			if (taskScreenshotEvent.IsFaulted)
 			{
 				Debug.Log("failed to fetch screenshotEvent");
 			}
-			else if (taskCoinAndLife.IsCompleted) 
+			else if (taskScreenshotEvent.IsCompleted) 
 			{
 				Debug.Log("ready to fetch screenshotEvent");
-				ParseObject result = taskCoinAndLife.Result;
+				ParseObject result = taskScreenshotEvent.Result;
 				int GetCoin = 0;
 				for(int i = 1; i < 20; i++)
 				{
@@ -1248,42 +1248,42 @@ public class Synchronizer : MonoBehaviour
 		if(userInfo != null)
 			if(userInfo.id != null)
 		{
-			Dictionary<string, object> fbid = new Dictionary<string, object>();
-			fbid["facebookId"] = userInfo.id;
-			fbid["name"] = userInfo.firstName;
-			fbid["fullName"] = userInfo.name;
+			Dictionary<string, object> dictUser = new Dictionary<string, object>();
+			dictUser["facebookId"] = userInfo.id;
+			dictUser["name"] = userInfo.firstName;
+			dictUser["fullName"] = userInfo.name;
 			if(userInfo.email != null)
-				fbid["email"] = userInfo.email.ToString();
+				dictUser["email"] = userInfo.email.ToString();
 			else
-				fbid["email"] = string.Empty;
+				dictUser["email"] = string.Empty;
 			
 			AssemblingNumber life = new AssemblingNumber("Lifes");
 			AssemblingNumber coin = new AssemblingNumber("Gems");
 			life.encValue = PlayerPrefs.GetString("Lifes",string.Empty);
 			coin.encValue = PlayerPrefs.GetString("Gems",string.Empty);
-			fbid["life"] = life.Value;
-			fbid["coin"] = coin.Value;
-			fbid["picture"] = userInfo.profilePicture;
-			fbid["device"] = SystemInfo.deviceModel;
+			dictUser["life"] = life.Value;
+			dictUser["coin"] = coin.Value;
+			dictUser["picture"] = userInfo.profilePicture;
+			dictUser["device"] = SystemInfo.deviceModel;
 			
 			AssemblingNumber openLevel = new AssemblingNumber("OpenLevel");
 			AssemblingNumber lastOpenedLevel = new AssemblingNumber("LastOpenedLevel");
 			openLevel.encValue = PlayerPrefs.GetString(openLevel.prefix,string.Empty);
 			lastOpenedLevel.encValue = PlayerPrefs.GetString(lastOpenedLevel.prefix,string.Empty);
 			
-			fbid["deviceId"] = deviceId;
-			fbid["deviceOS"] = deviceOS;
-			fbid["openLevel"] = openLevel.Value;
-			fbid["lastOpenedLevel"] = lastOpenedLevel.Value;
+			dictUser["deviceId"] = deviceId;
+			dictUser["deviceOS"] = deviceOS;
+			dictUser["openLevel"] = openLevel.Value;
+			dictUser["lastOpenedLevel"] = lastOpenedLevel.Value;
 			string forHash = "Fr!zZy";
-			foreach(KeyValuePair<string, object> kv in fbid)
+			foreach(KeyValuePair<string, object> kv in dictUser)
 			{
 				forHash += kv.Value.ToString();
 			}
 			forHash += "fr!zzy";
-			fbid["h"] = Encryption.SHA256(forHash);
+			dictUser["h"] = Encryption.SHA256(forHash);
 
-			ParseCloud.CallFunctionAsync<ParseObject>("saveUserFacebook",fbid).ContinueWith(taskfbSync => 
+			ParseCloud.CallFunctionAsync<ParseObject>("saveUserFacebook",dictUser).ContinueWith(taskfbSync => 
                                   {
 				if (taskfbSync.IsFaulted || taskfbSync.IsCanceled)
 				{
@@ -1399,12 +1399,12 @@ public class Synchronizer : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.1f);
 
-		Dictionary<string, object> dictScore = new Dictionary<string, object>();
-		dictScore.Add("facebookId",userInfo.id);
+		Dictionary<string, object> dictCoinAndLife = new Dictionary<string, object>();
+		dictCoinAndLife.Add("facebookId",userInfo.id);
 		string forHash = "Fr!zzYco!n"+userInfo.id+"12345678901234567890"+"fr!Fr!zzYco!n";
-		dictScore.Add("h",Encryption.SHA256(forHash));
+		dictCoinAndLife.Add("h",Encryption.SHA256(forHash));
 
-		ParseCloud.CallFunctionAsync<ParseObject>("getCoinAndLife",dictScore).ContinueWith(taskCoinAndLife => 
+		ParseCloud.CallFunctionAsync<ParseObject>("getCoinAndLife",dictCoinAndLife).ContinueWith(taskCoinAndLife => 
         {
 			if (taskCoinAndLife.IsFaulted)
 			{
@@ -1596,9 +1596,9 @@ public class Synchronizer : MonoBehaviour
 		for(int i = 1; i <= 175; i++)
 		{
 			string key = "Score"+i.ToString();
-			AssemblingNumber temp = new AssemblingNumber(key);
-			temp.encValue = PlayerPrefs.GetString(key,string.Empty);
-			if(temp.Value > 0)
+			AssemblingNumber score = new AssemblingNumber(key);
+			score.encValue = PlayerPrefs.GetString(key,string.Empty);
+			if(score.Value > 0)
 			{
 				if(i > StaticVar.lastOpenedLevel.Value)
 					StaticVar.lastOpenedLevel.Value = i;
