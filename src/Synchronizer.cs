@@ -432,8 +432,7 @@ public class Synchronizer : MonoBehaviour
 		tempDataRestore = dataToRestore;
 		if(tempDataRestore.Contains("error:"))
 		{
-			string tmp = tempDataRestore.Replace("error:",string.Empty);
-			showLoading(tmp,2,1.5f);
+			showLoading(tempDataRestore.Replace("error:",string.Empty),2,1.5f);
 		}
 		else
 		{
@@ -1522,22 +1521,19 @@ public class Synchronizer : MonoBehaviour
 		{
 			bool dontLoadAgain = true;
 			int lastOpen = 0;
-			foreach(ParseObject temp in obj)
+			foreach(ParseObject data in obj)
 			{
-				ParseObject data = temp;
 
 				int score = int.Parse(data["score"].ToString());
 				int stage = int.Parse(data["stage"].ToString());
-				string forHash = string.Empty;
-				forHash = "Fr!zZySc0re";
+				string forHash = "Fr!zZySc0re";
 				forHash += score.ToString();
 				forHash += stage.ToString();
 				forHash += userInfo.id;
 				forHash += "fr!zzySc0re";
 
-				string enc = data.ObjectId;
 				forHash = Encryption.SHA256(forHash);
-				if(forHash == enc)
+				if(forHash == data.ObjectId)
 				{
 					int stars = 0;
 					XmlNodeList elemList = doc.GetElementsByTagName("Score"+stage.ToString());
@@ -1639,18 +1635,14 @@ public class Synchronizer : MonoBehaviour
 				string keyScore = "Score"+i.ToString();
 				AssemblingNumber score = new AssemblingNumber(keyScore);
 				score.encValue = PlayerPrefs.GetString(keyScore,string.Empty);
-				string picture = userInfo.profilePicture;
-				string name = userInfo.firstName;
-				string playerID = userInfo.id;
-				string device = SystemInfo.deviceModel;
 				if(score.Value > 0)
 				{
 					Dictionary<string, object> dict = new Dictionary<string, object>();
 					dict.Add("className","Leadboard");
 					dict["score"] = score.Value;
 					dict.Add("stage",i);
-					dict.Add("name",name);
-					dict.Add("playerID",playerID);
+					dict.Add("name",userInfo.firstName);
+					dict.Add("playerID",userInfo.id);
 					dict["device"] = SystemInfo.deviceModel.ToString();
 					dict["deviceId"] = deviceId;
 					dict["picture"] = userInfo.profilePicture;
