@@ -225,7 +225,7 @@ public class Synchronizer : MonoBehaviour
 
 		if(userInfo != null)
 			if(userInfo.id != null)
-				ht["facebookId"] = userInfo.id.ToString();
+				ht["facebookId"] = userInfo.id;
 		if(!ht.ContainsKey("facebookId"))
 			ht["deviceId"] = deviceId;
 
@@ -257,7 +257,7 @@ public class Synchronizer : MonoBehaviour
 		Dictionary<string, object> ht = new Dictionary<string, object>();
 		if(userInfo != null)
 			if(userInfo.id != null)
-				ht["facebookId"] = userInfo.id.ToString();
+				ht["facebookId"] = userInfo.id;
 		ht["deviceId"] = deviceId;
 
 		string forH = "h4shSk!n22";
@@ -352,13 +352,13 @@ public class Synchronizer : MonoBehaviour
 		tempJSON["deviceId"] = deviceId;
 		if(userInfo != null)
 			if(userInfo.id != null)
-				tempJSON["facebookId"] = userInfo.id.ToString();
+				tempJSON["facebookId"] = userInfo.id;
 
 		ht["data"] = Encryption.Encrypt(tempJSON.serialized);
 		ht["deviceId"] = deviceId;
 		if(userInfo != null)
 			if(userInfo.id != null)
-				ht["facebookId"] = userInfo.id.ToString();
+				ht["facebookId"] = userInfo.id;
 
 		string forH = "Fr!zZy";
 		forH += ht["data"];
@@ -394,7 +394,7 @@ public class Synchronizer : MonoBehaviour
 		ht["deviceId"] = deviceId;
 		if(userInfo != null)
 			if(userInfo.id != null)
-				ht["facebookId"] = userInfo.id.ToString();
+				ht["facebookId"] = userInfo.id;
 		
 		string forH = "Fr!zZy";
 		forH += ht["deviceId"];
@@ -408,7 +408,7 @@ public class Synchronizer : MonoBehaviour
 		ParseCloud.CallFunctionAsync<string>("restoreData",ht).ContinueWith(taskRestore => {
 			if (taskRestore.Exception != null)
 			{
-				Debug.Log(taskRestore.Exception.Message.ToString());
+				Debug.Log(taskRestore.Exception.Message);
 				dataToRestore = "error:"+"Please Try Again.";
 			}
 			else
@@ -508,7 +508,7 @@ public class Synchronizer : MonoBehaviour
 			ht["deviceId"] = deviceId;
 			if(userInfo != null)
 				if(userInfo.id != null)
-					ht["facebookId"] = userInfo.id.ToString();
+					ht["facebookId"] = userInfo.id;
 
 			string forH = "Fr!zZy";
 			forH += ht["deviceId"];
@@ -643,7 +643,7 @@ public class Synchronizer : MonoBehaviour
 	public void init()
 	{
 		deviceId = SystemInfo.deviceUniqueIdentifier;
-		deviceOS = SystemInfo.operatingSystem.ToString();
+		deviceOS = SystemInfo.operatingSystem;
 	}
 
 	/* ================================================
@@ -911,7 +911,7 @@ public class Synchronizer : MonoBehaviour
 		{
 			if(kv.Value == null)
 			{
- 				Debug.Log(kv.Key.ToString());
+ 				Debug.Log(kv.Key);
 				continue;
 			}
 			forHash += kv.Value.ToString();
@@ -1057,7 +1057,7 @@ public class Synchronizer : MonoBehaviour
 		dictScore["stage"] = stage;
 		dictScore["name"] = userInfo.firstName;
 		dictScore["playerID"] = userInfo.id;
-		dictScore["device"] = SystemInfo.deviceModel.ToString();
+		dictScore["device"] = SystemInfo.deviceModel;
 		dictScore["deviceId"] = deviceId;
 		dictScore["picture"] = userInfo.profilePicture;
 		dictScore.Add("stars",PlayerPrefs.GetInt(string.Format("Level.{0:000}.StarsCount",stage),0));
@@ -1643,7 +1643,7 @@ public class Synchronizer : MonoBehaviour
 					dict.Add("stage",i);
 					dict.Add("name",userInfo.firstName);
 					dict.Add("playerID",userInfo.id);
-					dict["device"] = SystemInfo.deviceModel.ToString();
+					dict["device"] = SystemInfo.deviceModel;
 					dict["deviceId"] = deviceId;
 					dict["picture"] = userInfo.profilePicture;
 					int stars = PlayerPrefs.GetInt(string.Format("Level.{0:000}.StarsCount",i),0);
