@@ -26,10 +26,10 @@ public class PolyTypeObject{
 			get{
 				if( string.IsNullOrEmpty(type) ) { return null; }
 				
-				Array tmp = Enum.GetValues( systemType );
-				Enum[] ev = new Enum[ tmp.Length ];
+				Array values = Enum.GetValues( systemType );
+				Enum[] ev = new Enum[ values.Length ];
 				for( int i = 0; i < ev.Length; ++i ){
-					ev[ i ] = (Enum)tmp.GetValue( i );
+					ev[ i ] = (Enum)values.GetValue( i );
 				}
 
 				Enum e = ev.FirstOrDefault( (Enum e2) => {
